@@ -1,4 +1,5 @@
 using agsXMPP.protocol.client;
+using GalaSoft.MvvmLight.Messaging;
 using SyncfusionWinForms.ChatMsgManager;
 using SyncfusionWinForms.Model;
 using System;
@@ -123,7 +124,7 @@ namespace SyncfusionWinForms
             }
             // The flag alternates on each tick, so with a 150000 ms interval a login notice is
             // sent at most once every 300000 ms.
-            if (isSendLogin)
+            else if (isSendLogin)
             {
                 isSendLogin = false;
                 xmpp.SendDeviceLogin();
