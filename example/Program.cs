@@ -17,13 +17,10 @@ namespace Example
             Messenger.Default.Register<string>(typeof(Program), "update_device_state", device => Console.WriteLine("update_device_state: " + device));
             MultiDeviceManager manager = MultiDeviceManager.Instance;
             manager.IsEnable = true;
-            foreach (string from in new[] { "me@im.test/android", "me@im.test/ios", "me@im.test/ios", "me@im.test/pc", "you@im.test/tv", "me@im.test" })
-            {
-                manager.ChangeDeviceState(new Message { From = from });
-            }
-            Console.WriteLine("android online: " + manager.IsDeviceLine("android") + ", tv online: " + manager.IsDeviceLine("tv"));
+            manager.ChangeDeviceState(new Message { From = "me@im.test/android" });
+            manager.ChangeDeviceState(new Message { From = "me@im.test/ios" });
+            Console.WriteLine("android online: " + manager.IsDeviceLine("android"));
             manager.ForwardMessage(new Message { From = "you@im.test/pc", Type = MessageType.chat, Body = "hi" }, "im.test");
-            manager.ForwardMessage(new Message { From = "you@im.test/pc" }, "im.test");
             manager.SnedLoginMessage(null, null);
             manager.SnedLoginMessage(null, null);
             manager.ReceDeviceMessage(new MessageObject { content = "from my phone" }, new Message { From = "me@im.test/android" });

@@ -3,6 +3,7 @@ using GalaSoft.MvvmLight.Messaging;
 using SyncfusionWinForms.ChatMsgManager;
 using SyncfusionWinForms.Model;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Timers;
 
@@ -10,7 +11,7 @@ namespace SyncfusionWinForms
 {
     public class MultiDeviceManager
     {
-        public Dictionary<string, int> allDevice = new Dictionary<string, int>();
+        public ConcurrentDictionary<string, int> allDevice = new ConcurrentDictionary<string, int>();
 
         private const int OUT_TIME = 300000;
 
@@ -55,7 +56,7 @@ namespace SyncfusionWinForms
                     LogUtils.Log("设备上线----------------------->：" + myDevice);
                     // Only an added or removed device notifies the screen. A repeat online message
                     // just refreshes the timestamp.
-                    allDevice.Add(myDevice, TimeUtils.CurrentIntTime());
+                    allDevice.TryAdd(myDevice, TimeUtils.CurrentIntTime());
                     Messenger.Default.Send<string>(myDevice, "update_device_state");
                 }
                 else
@@ -68,7 +69,7 @@ namespace SyncfusionWinForms
                 if (allDevice.ContainsKey(myDevice))
                 {
                     LogUtils.Log("设备离线----------------------->：" + myDevice);
-                    allDevice.Remove(myDevice);
+                    allDevice.TryRemove(myDevice, out _);
                     Messenger.Default.Send<string>(myDevice, "update_device_state");
                 }
             }
@@ -99,7 +100,7 @@ namespace SyncfusionWinForms
             bool isNotify = false;
             int now = TimeUtils.CurrentIntTime();
             // Iterates over a copy so that removing timed-out devices does not change the
-            // dictionary being enumerated, which would throw.
+            // dictionary being enumerated.
             foreach (var item in new List<KeyValuePair<string, int>>(allDevice))
             {
                 // OUT_TIME is compared against a difference of TimeUtils.CurrentIntTime values, so
@@ -107,7 +108,7 @@ namespace SyncfusionWinForms
                 if (now - item.Value > OUT_TIME)
                 {
                     isNotify = true;
-                    allDevice.Remove(item.Key);
+                    allDevice.TryRemove(item);
                 }
             }
             if (isNotify)

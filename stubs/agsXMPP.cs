@@ -8,22 +8,22 @@ namespace agsXMPP
 {
     public class Jid
     {
+        private readonly string jid;
+
         public Jid(string jid)
         {
-            int slash = jid.IndexOf('/');
-            if (slash >= 0)
-            {
-                Resource = jid.Substring(slash + 1);
-                jid = jid.Substring(0, slash);
-            }
-            int at = jid.IndexOf('@');
-            User = at >= 0 ? jid.Substring(0, at) : null;
-            Server = jid.Substring(at + 1);
+            this.jid = jid;
         }
 
-        public string User { get; }
-        public string Server { get; }
-        public string Resource { get; }
+        public string User
+        {
+            get { return jid.Contains('@') ? jid.Substring(0, jid.IndexOf('@')) : null; }
+        }
+
+        public string Resource
+        {
+            get { return jid.Contains('/') ? jid.Substring(jid.IndexOf('/') + 1) : null; }
+        }
 
         public static implicit operator Jid(string jid)
         {
@@ -32,7 +32,7 @@ namespace agsXMPP
 
         public override string ToString()
         {
-            return (User == null ? "" : User + "@") + Server + (Resource == null ? "" : "/" + Resource);
+            return jid;
         }
     }
 
@@ -58,9 +58,7 @@ namespace agsXMPP.protocol.client
     {
         normal,
         chat,
-        groupchat,
-        headline,
-        error
+        groupchat
     }
 
     public class Message

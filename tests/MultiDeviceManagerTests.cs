@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Xunit;
 
@@ -72,7 +73,19 @@ namespace Tests
 
             manager.IsEnable = true;
             manager.ForwardMessage(From("you@im.test/pc"), "im.test");
-            Assert.Equal(new[] { "me@im.test/android", "me@im.test/ios" }, Sent().Select(sent => (string)sent.Attribute("to")));
+            Assert.Equal(new[] { "me@im.test/android", "me@im.test/ios" }, Sent().Select(sent => (string)sent.Attribute("to")).OrderBy(to => to));
+
+            Task changes = Task.Run(() =>
+            {
+                for (int i = 0; i < 10000; i++)
+                {
+                    manager.ChangeDeviceState(From("me@im.test/tv"), i % 2 == 0);
+                }
+            });
+            while (!changes.IsCompleted)
+            {
+                manager.ForwardMessage(From("you@im.test/pc"), "im.test");
+            }
         }
 
         [Fact]
