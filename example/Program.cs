@@ -21,12 +21,12 @@ namespace Example
             manager.ChangeDeviceState(new Message { From = "me@im.test/ios" });
             Console.WriteLine("android online: " + manager.IsDeviceLine("android"));
             manager.ForwardMessage(new Message { From = "you@im.test/pc", Type = MessageType.chat, Body = "hi" }, "im.test");
-            manager.SnedLoginMessage(null, null);
-            manager.SnedLoginMessage(null, null);
+            manager.SendLoginMessage(null, null);
+            manager.SendLoginMessage(null, null);
             manager.ReceDeviceMessage(new MessageObject { content = "from my phone" }, new Message { From = "me@im.test/android" });
             manager.ChangeDeviceState(new Message { From = "me@im.test/ios" }, false);
             manager.allDevice["android"] -= 300001;
-            manager.SnedLoginMessage(null, null);
+            manager.SendLoginMessage(null, null);
             Console.WriteLine("devices left: " + manager.allDevice.Count);
         }
     }

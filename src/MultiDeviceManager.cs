@@ -23,7 +23,7 @@ namespace SyncfusionWinForms
             MessageLooper = new System.Timers.Timer();
             MessageLooper.Interval = 150000;
             //为发送计时器设置事件   
-            MessageLooper.Elapsed += new ElapsedEventHandler(SnedLoginMessage);
+            MessageLooper.Elapsed += new ElapsedEventHandler(SendLoginMessage);
             MessageLooper.AutoReset = true;
             MessageLooper.Enabled = false;
             // Start sets Enabled back to true, so the timer runs from construction.
@@ -94,7 +94,7 @@ namespace SyncfusionWinForms
         /// <summary>
         /// 登录消息
         /// </summary>
-        public void SnedLoginMessage(object source, ElapsedEventArgs e)
+        public void SendLoginMessage(object source, ElapsedEventArgs e)
         {
             //清除超时设备
             bool isNotify = false;

@@ -89,23 +89,23 @@ namespace Tests
         }
 
         [Fact]
-        public void SnedLoginMessageDropsTimedOutDevicesAndSendsLoginEverySecondTick()
+        public void SendLoginMessageDropsTimedOutDevicesAndSendsLoginEverySecondTick()
         {
             manager.allDevice["old"] = TimeUtils.CurrentIntTime() - 300001;
             manager.allDevice["android"] = TimeUtils.CurrentIntTime();
             manager.IsEnable = false;
             for (int tick = 0; tick < 3; tick++)
             {
-                manager.SnedLoginMessage(null, null);
+                manager.SendLoginMessage(null, null);
             }
             Assert.Equal(new[] { "" }, notices);
             Assert.Equal(new[] { "android" }, manager.allDevice.Keys);
 
             manager.IsEnable = true;
-            manager.SnedLoginMessage(null, null);
+            manager.SendLoginMessage(null, null);
             Assert.Empty(Sent());
-            manager.SnedLoginMessage(null, null);
-            manager.SnedLoginMessage(null, null);
+            manager.SendLoginMessage(null, null);
+            manager.SendLoginMessage(null, null);
             XElement login = Assert.Single(Sent());
             Assert.Equal("me@im.test/pc", (string)login.Attribute("from"));
             Assert.Equal("me@im.test", (string)login.Attribute("to"));
