@@ -160,9 +160,9 @@ namespace SyncfusionWinForms
             LogUtils.Log("收到其他设备的消息： " + chatMessage.content);
         }
 
-        public bool IsDeviceLine(string userid)
+        public bool IsDeviceLine(string device)
         {
-            return allDevice.ContainsKey(userid);
+            return allDevice.ContainsKey(device);
         }
     }
 }
